@@ -1,0 +1,29 @@
+// Stand-in for the shop host's web framework (Nop.Web.Framework).
+using Microsoft.AspNetCore.Mvc;
+
+namespace Nop.Web.Framework
+{
+    public static class AreaNames
+    {
+        public const string Admin = "Admin";
+    }
+}
+
+namespace Nop.Web.Framework.Controllers
+{
+    public abstract class BasePaymentController : Controller
+    {
+        protected IActionResult AccessDeniedView() => StatusCode(403, "Access denied: you may not perform the selected operation.");
+    }
+}
+
+namespace Nop.Web.Framework.Mvc.Filters
+{
+    // the sign-in stand-in has no admin sign-in to check: the actions check the permission themselves
+    public class AuthorizeAdminAttribute : Attribute;
+}
+
+namespace Nop.Web.Framework.Components
+{
+    public abstract class NopViewComponent : ViewComponent;
+}
