@@ -187,7 +187,15 @@ public partial class PaymentPostfinanceCheckoutController : BasePaymentControlle
             await _settingService.SaveSettingOverridablePerStoreAsync(_postfinanceCheckoutPaymentSettings, x => x.UseAlternativeProcessUrl, model.UseAlternativeProcessUrl_OverrideForStore, storeScope, false);
         }
 
-        await _settingService.SaveSettingAsync(_postfinanceCheckoutPaymentSettings, 0);
+        //an unticked override hands the setting back to all stores
+        if (storeScope > 0)
+            foreach (var setting in typeof(PostfinanceCheckoutPaymentSettings).GetProperties())
+                if (typeof(ConfigurationModel).GetProperty(setting.Name + "_OverrideForStore").GetValue(model) is false)
+                    await _settingService.DeleteSettingAsync(_postfinanceCheckoutPaymentSettings, setting.Name, storeScope);
+
+        //a store's values must not overwrite those of all stores
+        if (storeScope == 0)
+            await _settingService.SaveSettingAsync(_postfinanceCheckoutPaymentSettings, 0);
 
         _notificationService.SuccessNotification(await _localizationService.GetResourceAsync("Admin.Plugins.Saved"));
         return await Configure();
