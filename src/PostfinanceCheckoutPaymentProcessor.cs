@@ -13,7 +13,7 @@ public class PostfinanceCheckoutPaymentProcessor(ILocalizationService localizati
 
     public Task InstallAsync() => localizationService.AddOrUpdateLocaleResourceAsync(new Dictionary<string, string>
     {
-        ["Plugins.Payments.PostfinanceCheckout.IsValid.Fail"] = "The space id, user id and application key were not accepted; check them and save again.",
+        ["Plugins.Payments.PostfinanceCheckout.IsValid.Fail"] = "The space id, user id or application key was not accepted.",
     });
 }
 

@@ -8,25 +8,13 @@ using Nop.Services.Security;
 namespace Nop.Plugin.Payments.PostfinanceCheckout.Controllers;
 
 public partial class PaymentPostfinanceCheckoutController(
-    IPermissionService permissionService,
-    IStoreContext storeContext,
-    ISettingService settingService,
-    PostfinanceCheckoutPaymentSettings postfinanceCheckoutPaymentSettings,
-    INotificationService notificationService,
-    ILocalizationService localizationService,
-    PostfinanceCheckoutPaymentPluginManager postfinanceCheckoutPaymentPluginManager,
-    IOrderService orderService,
-    IOrderProcessingService orderProcessingService,
-    IWorkContext workContext)
-{
-    private readonly IPermissionService _permissionService = permissionService;
-    private readonly IStoreContext _storeContext = storeContext;
-    private readonly ISettingService _settingService = settingService;
-    private PostfinanceCheckoutPaymentSettings _postfinanceCheckoutPaymentSettings = postfinanceCheckoutPaymentSettings;
-    private readonly INotificationService _notificationService = notificationService;
-    private readonly ILocalizationService _localizationService = localizationService;
-    private readonly PostfinanceCheckoutPaymentPluginManager _postfinanceCheckoutPaymentPluginManager = postfinanceCheckoutPaymentPluginManager;
-    private readonly IOrderService _orderService = orderService;
-    private readonly IOrderProcessingService _orderProcessingService = orderProcessingService;
-    private readonly IWorkContext _workContext = workContext;
-}
+    IPermissionService _permissionService,
+    IStoreContext _storeContext,
+    ISettingService _settingService,
+    PostfinanceCheckoutPaymentSettings _postfinanceCheckoutPaymentSettings,
+    INotificationService _notificationService,
+    ILocalizationService _localizationService,
+    PostfinanceCheckoutPaymentPluginManager _postfinanceCheckoutPaymentPluginManager,
+    IOrderService _orderService,
+    IOrderProcessingService _orderProcessingService,
+    IWorkContext _workContext);

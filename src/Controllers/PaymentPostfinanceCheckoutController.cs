@@ -193,7 +193,6 @@ public partial class PaymentPostfinanceCheckoutController : BasePaymentControlle
                 if (typeof(ConfigurationModel).GetProperty(setting.Name + "_OverrideForStore").GetValue(model) is false)
                     await _settingService.DeleteSettingAsync(_postfinanceCheckoutPaymentSettings, setting.Name, storeScope);
 
-        //a store's values must not overwrite those of all stores
         if (storeScope == 0)
             await _settingService.SaveSettingAsync(_postfinanceCheckoutPaymentSettings, 0);
 

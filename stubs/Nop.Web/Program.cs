@@ -22,19 +22,19 @@ services.AddHttpContextAccessor();
 foreach (var type in new[] { typeof(WebContext), typeof(SettingService), typeof(LocalizationService), typeof(OrderService), typeof(PermissionService) })
     foreach (var contract in type.GetInterfaces())
         services.AddSingleton(type).AddSingleton(contract, s => s.GetService(type));
-services.AddScoped<NotificationService>().AddScoped<INotificationService>(s => s.GetService<NotificationService>());
+services.AddScoped<INotificationService, NotificationService>();
 services.AddSingleton(builder.Configuration.GetSection("PaymentSettings").Get<PaymentSettings>() ?? new());
 foreach (var file in Directory.GetFiles(Path.Combine(builder.Environment.ContentRootPath, "Plugins"), "plugin.json", SearchOption.AllDirectories))
 {
     var descriptor = JsonNode.Parse(File.ReadAllText(file));
     var assembly = Assembly.LoadFrom(Path.Combine(Path.GetDirectoryName(file), (string)descriptor["FileName"]));
     mvc.AddApplicationPart(assembly);
-    foreach (var type in assembly.GetTypes().Where(type => type.IsClass && !type.IsAbstract))
+    foreach (var type in assembly.GetTypes())
     {
         if (type.IsAssignableTo(typeof(INopStartup)))
             ((INopStartup)Activator.CreateInstance(type)).ConfigureServices(services, builder.Configuration);
         if (type.IsAssignableTo(typeof(ISettings)))
-            services.AddScoped(type, s => s.GetService<ISettingService>().LoadSetting(type, s.GetService<IStoreContext>().GetCurrentStoreAsync().Result.Id));
+            services.AddScoped(type, s => s.GetService<SettingService>().LoadSetting(type, s.GetService<IStoreContext>().GetCurrentStoreAsync().Result.Id));
         if (type.IsAssignableTo(typeof(IPlugin)))
             services.AddKeyedScoped(typeof(IPlugin), (string)descriptor["SystemName"], type);
     }
@@ -52,8 +52,6 @@ app.MapGet("/checkout/completed/{orderId:int}", async (int orderId, IOrderServic
 app.Run();
 
 static string Folder([CallerFilePath] string path = "") => Path.GetDirectoryName(path);
-
-public partial class Program;
 
 public class CheckoutController(PaymentSettings paymentSettings, IServiceProvider services) : Controller
 {

@@ -1,6 +1,5 @@
-// Stand-in for the shop host's core types (Nop.Core). The sign-in stand-in: the current customer is the request's
-// customerId query value (customer 1 when absent), the active store scope its storeScope value (0 when absent),
-// and the current store is store 1.
+// Stand-in for the host's core types (Nop.Core) and for sign-in: the customer is the query's customerId (else 1),
+// the store scope its storeScope (else 0); the current store is 1.
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq.Expressions;
 using Microsoft.Extensions.Configuration;
 using Nop.Core;
-using Nop.Core.Configuration;
 using Nop.Core.Domain.Orders;
 using Nop.Core.Domain.Payments;
 
@@ -12,69 +11,51 @@ namespace Nop.Services.Configuration
 {
     public interface ISettingService
     {
-        object LoadSetting(Type type, int storeId);
-        Task<T> LoadSettingAsync<T>(int storeId = 0) where T : ISettings, new();
-        Task<bool> SettingExistsAsync<T, TPropType>(T settings, Expression<Func<T, TPropType>> keySelector, int storeId = 0) where T : ISettings, new();
-        Task SaveSettingOverridablePerStoreAsync<T, TPropType>(T settings, Expression<Func<T, TPropType>> keySelector, bool overrideForStore, int storeId = 0, bool clearCache = true) where T : ISettings, new();
-        Task SaveSettingAsync<T>(T settings, int storeId = 0) where T : ISettings, new();
-        Task DeleteSettingAsync<T>(T settings, string propertyName, int storeId) where T : ISettings, new();
+        Task<T> LoadSettingAsync<T>(int storeId);
+        Task<bool> SettingExistsAsync<T, TPropType>(T settings, Expression<Func<T, TPropType>> keySelector, int storeId);
+        Task SaveSettingOverridablePerStoreAsync<T, TPropType>(T settings, Expression<Func<T, TPropType>> keySelector, bool overrideForStore, int storeId, bool clearCache);
+        Task SaveSettingAsync<T>(T settings, int storeId);
+        Task DeleteSettingAsync<T>(T settings, string propertyName, int storeId);
     }
 
-    // one value per (settings class name + "." + property name, store id); seeded from "Settings": { "storeId": { key: value } }
-    public class SettingService : ISettingService
+    // seeded from "Settings": { storeId: { "Class.Property": value } }
+    public class SettingService(IConfiguration configuration) : ISettingService
     {
-        private readonly ConcurrentDictionary<(string, int), string> _values = new();
+        private readonly ConcurrentDictionary<(string, int), string> _values = new(configuration.GetSection("Settings").GetChildren()
+            .SelectMany(store => store.GetChildren(), (store, setting) => KeyValuePair.Create((setting.Key, int.Parse(store.Key)), setting.Value)));
 
-        public SettingService(IConfiguration configuration)
-        {
-            foreach (var store in configuration.GetSection("Settings").GetChildren())
-                foreach (var setting in store.GetChildren())
-                    _values[(setting.Key, int.Parse(store.Key))] = setting.Value;
-        }
-
-        private static string Key(Type type, string propertyName) => type.Name + "." + propertyName;
         private static string Name<T, TPropType>(Expression<Func<T, TPropType>> keySelector) => ((MemberExpression)keySelector.Body).Member.Name;
 
         public object LoadSetting(Type type, int storeId)
         {
             var settings = Activator.CreateInstance(type);
             foreach (var property in type.GetProperties())
-                if (_values.TryGetValue((Key(type, property.Name), storeId), out var value) || _values.TryGetValue((Key(type, property.Name), 0), out value))
+                if (_values.TryGetValue((type.Name + "." + property.Name, storeId), out var value) || _values.TryGetValue((type.Name + "." + property.Name, 0), out value))
                     property.SetValue(settings, TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(value));
             return settings;
         }
 
-        public Task<T> LoadSettingAsync<T>(int storeId = 0) where T : ISettings, new() => Task.FromResult((T)LoadSetting(typeof(T), storeId));
+        public Task<T> LoadSettingAsync<T>(int storeId) => Task.FromResult((T)LoadSetting(typeof(T), storeId));
 
-        public Task<bool> SettingExistsAsync<T, TPropType>(T settings, Expression<Func<T, TPropType>> keySelector, int storeId = 0) where T : ISettings, new() =>
-            Task.FromResult(_values.ContainsKey((Key(typeof(T), Name(keySelector)), storeId)));
+        public Task<bool> SettingExistsAsync<T, TPropType>(T settings, Expression<Func<T, TPropType>> keySelector, int storeId) =>
+            Task.FromResult(_values.ContainsKey((typeof(T).Name + "." + Name(keySelector), storeId)));
 
-        public Task SaveSettingOverridablePerStoreAsync<T, TPropType>(T settings, Expression<Func<T, TPropType>> keySelector, bool overrideForStore, int storeId = 0, bool clearCache = true) where T : ISettings, new()
-        {
-            if (overrideForStore || storeId == 0)
-                Set(settings, Name(keySelector), storeId);
-            else
-                _values.TryRemove((Key(typeof(T), Name(keySelector)), storeId), out _);
-            return Task.CompletedTask;
-        }
+        public Task SaveSettingOverridablePerStoreAsync<T, TPropType>(T settings, Expression<Func<T, TPropType>> keySelector, bool overrideForStore, int storeId, bool clearCache) =>
+            overrideForStore || storeId == 0 ? Set(settings, Name(keySelector), storeId) : DeleteSettingAsync(settings, Name(keySelector), storeId);
 
-        public Task SaveSettingAsync<T>(T settings, int storeId = 0) where T : ISettings, new()
+        public async Task SaveSettingAsync<T>(T settings, int storeId)
         {
             foreach (var property in typeof(T).GetProperties())
-                Set(settings, property.Name, storeId);
-            return Task.CompletedTask;
+                await Set(settings, property.Name, storeId);
         }
 
-        public Task DeleteSettingAsync<T>(T settings, string propertyName, int storeId) where T : ISettings, new()
-        {
-            _values.TryRemove((Key(typeof(T), propertyName), storeId), out _);
-            return Task.CompletedTask;
-        }
+        public Task DeleteSettingAsync<T>(T settings, string propertyName, int storeId) => Task.FromResult(_values.TryRemove((typeof(T).Name + "." + propertyName, storeId), out _));
 
-        private void Set(object settings, string propertyName, int storeId)
+        private Task Set<T>(T settings, string propertyName, int storeId)
         {
-            var property = settings.GetType().GetProperty(propertyName);
-            _values[(Key(settings.GetType(), propertyName), storeId)] = TypeDescriptor.GetConverter(property.PropertyType).ConvertToInvariantString(property.GetValue(settings));
+            var property = typeof(T).GetProperty(propertyName);
+            _values[(typeof(T).Name + "." + propertyName, storeId)] = TypeDescriptor.GetConverter(property.PropertyType).ConvertToInvariantString(property.GetValue(settings));
+            return Task.CompletedTask;
         }
     }
 }
@@ -89,7 +70,7 @@ namespace Nop.Services.Localization
 
     public class LocalizationService(IConfiguration configuration) : ILocalizationService
     {
-        private readonly ConcurrentDictionary<string, string> _resources = new(configuration.GetSection("LocaleResources").Get<Dictionary<string, string>>() ?? []);
+        private readonly Dictionary<string, string> _resources = new(configuration.GetSection("LocaleResources").Get<Dictionary<string, string>>() ?? []);
 
         public Task<string> GetResourceAsync(string resourceKey) => Task.FromResult(_resources.GetValueOrDefault(resourceKey, resourceKey));
 
@@ -110,7 +91,7 @@ namespace Nop.Services.Messages
         void ErrorNotification(string message);
     }
 
-    // kept for the request; the host's layout shows them
+    // shown by the host's layout
     public class NotificationService : INotificationService
     {
         public List<(string Type, string Message)> Notifications { get; } = [];
@@ -124,7 +105,7 @@ namespace Nop.Services.Orders
     public interface IOrderService
     {
         Task<Order> GetOrderByIdAsync(int orderId);
-        Task<IList<Order>> SearchOrdersAsync(int storeId = 0, int customerId = 0, int pageSize = int.MaxValue);
+        Task<IList<Order>> SearchOrdersAsync(int storeId, int customerId, int pageSize);
     }
 
     public interface IOrderProcessingService
@@ -139,8 +120,8 @@ namespace Nop.Services.Orders
 
         public Task<Order> GetOrderByIdAsync(int orderId) => Task.FromResult(_orders.Find(order => order.Id == orderId));
 
-        public Task<IList<Order>> SearchOrdersAsync(int storeId = 0, int customerId = 0, int pageSize = int.MaxValue) =>
-            Task.FromResult<IList<Order>>(_orders.Where(order => (storeId == 0 || order.StoreId == storeId) && (customerId == 0 || order.CustomerId == customerId))
+        public Task<IList<Order>> SearchOrdersAsync(int storeId, int customerId, int pageSize) =>
+            Task.FromResult<IList<Order>>(_orders.Where(order => order.StoreId == storeId && order.CustomerId == customerId)
                 .OrderByDescending(order => order.Id).Take(pageSize).ToList());
 
         public bool CanMarkOrderAsPaid(Order order) => order.PaymentStatus != PaymentStatus.Paid;
@@ -165,14 +146,11 @@ namespace Nop.Services.Security
         Task<bool> AuthorizeAsync(string permissionSystemName);
     }
 
-    // the administrators that appsettings.json lists hold every permission, nobody else any
+    // only the administrators that appsettings.json lists
     public class PermissionService(IWorkContext workContext, IConfiguration configuration) : IPermissionService
     {
-        public async Task<bool> AuthorizeAsync(string permissionSystemName)
-        {
-            var customer = await workContext.GetCurrentCustomerAsync();
-            return (configuration.GetSection("Administrators").Get<int[]>() ?? []).Contains(customer.Id);
-        }
+        public async Task<bool> AuthorizeAsync(string permissionSystemName) =>
+            (configuration.GetSection("Administrators").Get<List<int>>() ?? []).Contains((await workContext.GetCurrentCustomerAsync()).Id);
     }
 }
 

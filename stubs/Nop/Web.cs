@@ -13,7 +13,7 @@ namespace Nop.Web.Framework.Controllers
 {
     public abstract class BasePaymentController : Controller
     {
-        protected IActionResult AccessDeniedView() => StatusCode(403, "Access denied: you may not perform the selected operation.");
+        protected IActionResult AccessDeniedView() => StatusCode(403, "Access denied.");
     }
 }
 

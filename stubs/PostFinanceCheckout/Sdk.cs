@@ -14,10 +14,10 @@ namespace PostFinanceCheckout.Service
 {
     public class WebhookUrlService(Client.Configuration configuration)
     {
-        // the stand-in holds no webhook urls, so a known account has none
+        // no webhook urls are held
         public Task<long> CountAsync(long spaceId) =>
             (Environment.GetEnvironmentVariable("POSTFINANCECHECKOUT_ACCOUNTS") ?? "").Split(',').Contains(configuration.Account(spaceId))
                 ? Task.FromResult(0L)
-                : throw new Client.ApiException("Unknown space, user or authentication key");
+                : throw new Client.ApiException("Unknown account");
     }
 }
