@@ -19,8 +19,6 @@ public class PostfinanceCheckoutPaymentProcessor(ILocalizationService localizati
 
 public class NopStartup : INopStartup
 {
-    public void ConfigureServices(IServiceCollection services, IConfiguration configuration)
-    {
+    public void ConfigureServices(IServiceCollection services, IConfiguration configuration) =>
         services.AddScoped<PostfinanceCheckoutPaymentPluginManager>();
-    }
 }

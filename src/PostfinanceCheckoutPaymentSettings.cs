@@ -33,4 +33,8 @@ public class PostfinanceCheckoutPaymentSettings : ISettings
             return false;
         }
     }
+
+    // whether the provider holds a paid transaction for the order
+    public async Task<bool> IsOrderPaid(int orderId) =>
+        await CheckWebhookState() && await new TransactionService(new Configuration(UserId, ApplicationKey)).CountPaidAsync(SpaceId, orderId.ToString()) > 0;
 }

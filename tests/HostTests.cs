@@ -3,14 +3,17 @@ using Microsoft.Extensions.DependencyInjection;
 using Nop.Core.Domain.Payments;
 using Xunit;
 
-// the SDK stand-in knows the account 1001:2002:secret
 public class HostTests
 {
     private const string Configure = "/Admin/PaymentPostfinanceCheckout/Configure", Return = "/PaymentPostfinanceCheckout/PostfinanceCheckoutReturn", Cancel = "/PaymentPostfinanceCheckout/CancelOrder?customerId=";
     private const string Valid = "&SpaceId=1001&UserId=2002&Is3DSecureValid=true&IsSpaceIdValid=true&IsUserIdValid=true&IsApplicationKeyValid=true";
     private readonly WebApplicationFactory<Program> _host = new();
 
-    static HostTests() => Environment.SetEnvironmentVariable("POSTFINANCECHECKOUT_ACCOUNTS", "1001:2002:secret");
+    static HostTests()
+    {
+        Environment.SetEnvironmentVariable("POSTFINANCECHECKOUT_ACCOUNTS", "1001:2002:secret");
+        Environment.SetEnvironmentVariable("POSTFINANCECHECKOUT_PAID", "1001:2");
+    }
 
     private HttpClient Client => _host.CreateClient(new() { AllowAutoRedirect = false });
     private Task<HttpResponseMessage> Send(string url, string form = null) =>
@@ -20,17 +23,12 @@ public class HostTests
     private async Task<string> Location(string url, string form = null) => (await Send(url, form)).Headers.Location?.OriginalString;
 
     [Fact]
-    public async Task SaveShowsTheSavedValues()
+    public async Task SaveChecksTheCredentialsAndShowsTheSavedValues()
     {
-        Assert.Contains("The plugin has been saved.", await Page(Configure, "ApplicationKey=secret&WindowOk=/all" + Valid));
-        Assert.Contains("value=\"/all\"", await Page(Configure));
-    }
-
-    [Fact]
-    public async Task CredentialCheckSetsTheFlags()
-    {
-        Assert.Contains("IsApplicationKeyValid: valid", await Page(Configure, "ApplicationKey=secret" + Valid));
         Assert.Contains("IsApplicationKeyValid: not valid", await Page(Configure, "ApplicationKey=wrong" + Valid));
+        Assert.Contains("The plugin has been saved.", await Page(Configure, "ApplicationKey=secret&WindowOk=/all" + Valid));
+        Assert.Contains("IsApplicationKeyValid: valid", await Page(Configure));
+        Assert.Contains("value=\"/all\"", await Page(Configure));
     }
 
     [Fact]
@@ -47,6 +45,8 @@ public class HostTests
     [Fact]
     public async Task ReturnMarksTheOrderPaid()
     {
+        await Send(Configure, "ApplicationKey=secret" + Valid);
+        Assert.Equal("/", await Location(Return, "reference=3"));
         Assert.Equal("/checkout/completed/2", await Location(Return, "reference=2"));
         Assert.Contains("Paid", await Page("/checkout/completed/2"));
     }

@@ -220,6 +220,7 @@ public partial class PaymentPostfinanceCheckoutController : BasePaymentControlle
 
             if (order is not null
                 && _orderProcessingService.CanMarkOrderAsPaid(order)
+                && await _postfinanceCheckoutPaymentSettings.IsOrderPaid(order.Id)
                 )
             {
                 await _orderProcessingService.MarkOrderAsPaidAsync(order);

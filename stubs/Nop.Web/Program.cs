@@ -12,7 +12,6 @@ using Nop.Services.Localization;
 using Nop.Services.Messages;
 using Nop.Services.Orders;
 using Nop.Services.Payments;
-using Nop.Services.Plugins;
 using Nop.Services.Security;
 
 var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = Folder() });
@@ -35,14 +34,14 @@ foreach (var file in Directory.GetFiles(Path.Combine(builder.Environment.Content
             ((INopStartup)Activator.CreateInstance(type)).ConfigureServices(services, builder.Configuration);
         if (type.IsAssignableTo(typeof(ISettings)))
             services.AddScoped(type, s => s.GetService<SettingService>().LoadSetting(type, s.GetService<IStoreContext>().GetCurrentStoreAsync().Result.Id));
-        if (type.IsAssignableTo(typeof(IPlugin)))
-            services.AddKeyedScoped(typeof(IPlugin), (string)descriptor["SystemName"], type);
+        if (type.IsAssignableTo(typeof(IPaymentMethod)))
+            services.AddKeyedScoped(typeof(IPaymentMethod), (string)descriptor["SystemName"], type);
     }
 }
 
 var app = builder.Build();
 using (var scope = app.Services.CreateScope())
-    foreach (var plugin in scope.ServiceProvider.GetKeyedServices<IPlugin>(KeyedService.AnyKey))
+    foreach (var plugin in scope.ServiceProvider.GetKeyedServices<IPaymentMethod>(KeyedService.AnyKey))
         await plugin.InstallAsync();
 app.MapControllerRoute("areas", "{area:exists}/{controller}/{action}");
 app.MapControllerRoute("default", "{controller}/{action}");
@@ -57,6 +56,6 @@ public class CheckoutController(PaymentSettings paymentSettings, IServiceProvide
 {
     [HttpGet("checkout/paymentinfo")]
     public IActionResult PaymentInfo() =>
-        paymentSettings.ActivePaymentMethodSystemNames.Select(name => services.GetKeyedService<IPlugin>(name)).OfType<IPaymentMethod>().FirstOrDefault() is { } method
+        paymentSettings.ActivePaymentMethodSystemNames.Select(name => services.GetKeyedService<IPaymentMethod>(name)).FirstOrDefault() is { } method
             ? ViewComponent(method.GetPublicViewComponent()) : NotFound();
 }

@@ -1,5 +1,4 @@
-// Stand-in for the host's core types (Nop.Core) and for sign-in: the customer is the query's customerId (else 1),
-// the store scope its storeScope (else 0); the current store is 1.
+// Stand-in for the host's core types (Nop.Core); sign-in and store scope come from the query, the store is 1.
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;

@@ -18,7 +18,6 @@ namespace Nop.Services.Configuration
         Task DeleteSettingAsync<T>(T settings, string propertyName, int storeId);
     }
 
-    // seeded from "Settings": { storeId: { "Class.Property": value } }
     public class SettingService(IConfiguration configuration) : ISettingService
     {
         private readonly ConcurrentDictionary<(string, int), string> _values = new(configuration.GetSection("Settings").GetChildren()
@@ -41,13 +40,10 @@ namespace Nop.Services.Configuration
             Task.FromResult(_values.ContainsKey((typeof(T).Name + "." + Name(keySelector), storeId)));
 
         public Task SaveSettingOverridablePerStoreAsync<T, TPropType>(T settings, Expression<Func<T, TPropType>> keySelector, bool overrideForStore, int storeId, bool clearCache) =>
-            overrideForStore || storeId == 0 ? Set(settings, Name(keySelector), storeId) : DeleteSettingAsync(settings, Name(keySelector), storeId);
+            Set(settings, Name(keySelector), storeId);
 
-        public async Task SaveSettingAsync<T>(T settings, int storeId)
-        {
-            foreach (var property in typeof(T).GetProperties())
-                await Set(settings, property.Name, storeId);
-        }
+        public Task SaveSettingAsync<T>(T settings, int storeId) =>
+            Task.WhenAll(typeof(T).GetProperties().Select(property => Set(settings, property.Name, storeId)));
 
         public Task DeleteSettingAsync<T>(T settings, string propertyName, int storeId) => Task.FromResult(_values.TryRemove((typeof(T).Name + "." + propertyName, storeId), out _));
 
@@ -91,7 +87,6 @@ namespace Nop.Services.Messages
         void ErrorNotification(string message);
     }
 
-    // shown by the host's layout
     public class NotificationService : INotificationService
     {
         public List<(string Type, string Message)> Notifications { get; } = [];
@@ -146,7 +141,6 @@ namespace Nop.Services.Security
         Task<bool> AuthorizeAsync(string permissionSystemName);
     }
 
-    // only the administrators that appsettings.json lists
     public class PermissionService(IWorkContext workContext, IConfiguration configuration) : IPermissionService
     {
         public async Task<bool> AuthorizeAsync(string permissionSystemName) =>
@@ -154,18 +148,11 @@ namespace Nop.Services.Security
     }
 }
 
-namespace Nop.Services.Plugins
-{
-    public interface IPlugin
-    {
-        Task InstallAsync();
-    }
-}
-
 namespace Nop.Services.Payments
 {
-    public interface IPaymentMethod : Plugins.IPlugin
+    public interface IPaymentMethod
     {
+        Task InstallAsync();
         Type GetPublicViewComponent();
     }
 }

@@ -19,7 +19,6 @@ namespace Nop.Web.Framework.Controllers
 
 namespace Nop.Web.Framework.Mvc.Filters
 {
-    // the sign-in stand-in has no admin sign-in to check: the actions check the permission themselves
     public class AuthorizeAdminAttribute : Attribute;
 }
 

@@ -1,10 +1,11 @@
-// Stand-in for the payment provider's .NET SDK: the one service call that the plug-in makes. Its accounts come from
-// POSTFINANCECHECKOUT_ACCOUNTS, a comma-separated list of spaceId:userId:authenticationKey.
+// Stand-in for the payment provider's SDK: the plug-in's calls, against POSTFINANCECHECKOUT_ACCOUNTS and _PAID (see README).
 namespace PostFinanceCheckout.Client
 {
     public class Configuration(long userId, string authenticationKey)
     {
-        public string Account(long spaceId) => $"{spaceId}:{userId}:{authenticationKey}";
+        public static string[] List(string name) => (Environment.GetEnvironmentVariable("POSTFINANCECHECKOUT_" + name) ?? "").Split(',');
+
+        public long Space(long spaceId) => List("ACCOUNTS").Contains($"{spaceId}:{userId}:{authenticationKey}") ? spaceId : throw new ApiException("Unknown account");
     }
 
     public class ApiException(string message) : Exception(message);
@@ -15,9 +16,12 @@ namespace PostFinanceCheckout.Service
     public class WebhookUrlService(Client.Configuration configuration)
     {
         // no webhook urls are held
-        public Task<long> CountAsync(long spaceId) =>
-            (Environment.GetEnvironmentVariable("POSTFINANCECHECKOUT_ACCOUNTS") ?? "").Split(',').Contains(configuration.Account(spaceId))
-                ? Task.FromResult(0L)
-                : throw new Client.ApiException("Unknown account");
+        public Task<long> CountAsync(long spaceId) => Task.FromResult(configuration.Space(spaceId) * 0);
+    }
+
+    public class TransactionService(Client.Configuration configuration)
+    {
+        public Task<long> CountPaidAsync(long spaceId, string merchantReference) =>
+            Task.FromResult<long>(Client.Configuration.List("PAID").Count($"{configuration.Space(spaceId)}:{merchantReference}".Equals));
     }
 }
