@@ -212,11 +212,11 @@ public partial class PaymentPostfinanceCheckoutController : BasePaymentControlle
         var storeScope = await _storeContext.GetActiveStoreScopeConfigurationAsync();
         _postfinanceCheckoutPaymentSettings = await _settingService.LoadSettingAsync<PostfinanceCheckoutPaymentSettings>(storeScope);
 
-        if (form.TryGetValue("reference", out var cartId)
-            && int.TryParse(cartId, out var cartIdValue)
+        if (form.TryGetValue("reference", out var reference)
+            && int.TryParse(reference, out var orderId)
             )
         {
-            var order = await _orderService.GetOrderByIdAsync(cartIdValue);
+            var order = await _orderService.GetOrderByIdAsync(orderId);
 
             if (order is not null
                 && _orderProcessingService.CanMarkOrderAsPaid(order)
